@@ -1,0 +1,18 @@
+/*
+ * Shared names and paths for the add-on's views and assets. The styles and scripts paths are built
+ * under the Shell protected root path.
+ */
+using EPiServer.Shell;
+
+namespace Ralmevan.Content.Approval.Plugin.Data
+{
+    public class ContentApprovalConstants
+    {
+        public const string Role = "ROLE";
+        public static string BaseFolderPath = $"{Paths.ProtectedRootPath}Ralmevan.Content.Approval.Plugin/";
+
+        public static string ViewsPath = "Ralmevan.Content.Approval.Plugin.Views/Views/ContentApproval/";
+        public static string StylesPath = $"{BaseFolderPath}Styles/";
+        public static string ScriptsPath = $"{BaseFolderPath}Scripts/";
+    }
+}
