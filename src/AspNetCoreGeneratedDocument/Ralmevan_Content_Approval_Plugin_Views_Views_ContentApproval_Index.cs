@@ -20,7 +20,6 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Mvc.ViewFeatures;
     using EPiServer;
     using EPiServer.Shell;
-    using EPiServer.Framework.Web.Resources;
     using Ralmevan.Content.Approval.Plugin;
 
     // The Identifier value is the view path ASP.NET Core MVC uses to match this page when the

@@ -13,7 +13,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Ralmevan.Content.Approval.Plugin.Data;
 using Ralmevan.Content.Approval.Plugin.Models.Entities;
-using Ralmevan.Content.Approval.Plugin.Models.ObjectModel;
 using Ralmevan.Content.Approval.Plugin.Models.ViewModels;
 
 namespace Ralmevan.Content.Approval.Plugin.Controllers;

@@ -4,7 +4,6 @@ using EPiServer.Core;
 using EPiServer.Framework;
 using EPiServer.Framework.Initialization;
 using EPiServer.ServiceLocation;
-using EPiServer.Web;
 using System;
 using System.Linq;
 using Ralmevan.Content.Approval.Plugin.Helpers;
