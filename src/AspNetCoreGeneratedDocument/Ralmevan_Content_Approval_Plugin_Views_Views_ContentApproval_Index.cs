@@ -10,6 +10,7 @@
  * tables and drop-downs are rebuilt from the server.
  */
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Ralmevan_Content_Approval_Plugin_Views_Views_ContentApproval_Index), @"mvc.1.0.view", @"/Ralmevan.Content.Approval.Plugin.Views/Views/ContentApproval/Index.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -346,7 +347,7 @@ namespace AspNetCoreGeneratedDocument
 #line default
 #line hidden
 #nullable disable
-            WriteLiteral("            <div class=\"modal fade\" id=\"successUpdateModal\" tabindex=\"-1\" role=\"dialog\" aria-labelledby=\"approvalDefinitionModalLabel\" aria-hidden=\"true\">\r\n                <div class=\"modal-dialog\">\r\n                    <div class=\"modal-content\">\r\n                        <div class=\"modal-header\">\r\n                            <button type=\"button\" class=\"close\" data-dismiss=\"modal\">×</button>\r\n                            <h4 class=\"modal-title\" id=\"sucessModalLabel\">Success!!!</h4>\r\n                        </div>\r\n                        <div class=\"modal-body\">\r\n                            <p>");
+            WriteLiteral("            <div class=\"modal fade\" id=\"successUpdateModal\" tabindex=\"-1\" role=\"dialog\" aria-labelledby=\"approvalDefinitionModalLabel\" aria-hidden=\"true\">\r\n                <div class=\"modal-dialog\">\r\n                    <div class=\"modal-content\">\r\n                        <div class=\"modal-header\">\r\n                            <button type=\"button\" class=\"close\" data-bs-dismiss=\"modal\">×</button>\r\n                            <h4 class=\"modal-title\" id=\"sucessModalLabel\">Success!!!</h4>\r\n                        </div>\r\n                        <div class=\"modal-body\">\r\n                            <p>");
 #nullable restore
 #line 258 "D:\RalmevanRepo\Ralmevan.Content.Approval.Plugin\Ralmevan.Content.Approval.Plugin\Ralmevan.Content.Approval.Plugin.Views\Views\ContentApproval\Index.cshtml"
                           // The message goes through Write, so it is HTML-encoded inside the
@@ -356,7 +357,7 @@ namespace AspNetCoreGeneratedDocument
 #line default
 #line hidden
 #nullable disable
-            WriteLiteral("</p>\r\n                        </div>\r\n                        <div class=\"modal-footer\">\r\n                            <button type=\"button\" class=\"btn btn-default btn-primary\" data-dismiss=\"modal\">Close</button>\r\n                        </div>\r\n                    </div>\r\n                </div>\r\n            </div>\r\n");
+            WriteLiteral("</p>\r\n                        </div>\r\n                        <div class=\"modal-footer\">\r\n                            <button type=\"button\" class=\"btn btn-default btn-primary\" data-bs-dismiss=\"modal\">Close</button>\r\n                        </div>\r\n                    </div>\r\n                </div>\r\n            </div>\r\n");
             // Opens the success modal once the DOM is ready, so the user sees the message right
             // after the post-back without clicking anything.
             WriteLiteral("            <script>\r\n                $(document).ready(function() {\r\n                    $(\'#successUpdateModal\').modal(\'show\');\r\n                });\r\n            </script>\r\n");

@@ -146,7 +146,7 @@ public class ContentApprovalController : Controller
         ViewBag.UserMessage = "Approval definitions by page and folders updated successfully";
         
         Logger.Debug("End UpdateApprovalDefinitionsByPageAndFolders");
-        return Redirect("/ContentApproval/Index");
+        return View(GetViewLocation("Index"), new ContentApprovalWorkFlowPluginViewModel());
     }
 
     private string GetViewLocation(string viewName)

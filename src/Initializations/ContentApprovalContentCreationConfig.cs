@@ -79,13 +79,13 @@ namespace Ralmevan.Content.Approval.Plugin.Initializations
             {
                 // SingleOrDefault throws if two rules share a content type name, so each type name
                 // must be stored once.
-                approvalDefinitionByPage = ddsModel.ApprovalDefinitionsByPageType.SingleOrDefault(x => x.ContentType == (e.Content as PageData).PageTypeName);
+                approvalDefinitionByPage = ddsModel.ApprovalDefinitionsByPageType?.SingleOrDefault(x => x.ContentType == (e.Content as PageData).PageTypeName);
             }
             else
             {
                 // GetOriginalType is used for non-page content so the match is on the declared
                 // type name rather than a runtime proxy type.
-                approvalDefinitionByPage = ddsModel.ApprovalDefinitionsByPageType.SingleOrDefault(x => x.ContentType == e.Content.GetOriginalType().Name);
+                approvalDefinitionByPage = ddsModel.ApprovalDefinitionsByPageType?.SingleOrDefault(x => x.ContentType == e.Content.GetOriginalType().Name);
             }
 
             // A rule pointing at the empty Guid is treated as "no definition selected".
@@ -108,7 +108,7 @@ namespace Ralmevan.Content.Approval.Plugin.Initializations
                     IContent contentFolder = _repository.Get<IContent>(ancestor.ContentLink);
                     if (contentFolder != null && contentFolder is ContentFolder)
                     {
-                        var approvalDefinitionByFolder = ddsModel.ApprovalDefinitionsByFolder.SingleOrDefault(x => x.FolderId == contentFolder.ContentGuid.ToString());
+                        var approvalDefinitionByFolder = ddsModel.ApprovalDefinitionsByFolder?.SingleOrDefault(x => x.FolderId == contentFolder.ContentGuid.ToString());
                         if (approvalDefinitionByFolder != null && approvalDefinitionByFolder.ApprovalDefinitionDataId != Guid.Empty.ToString())
                         {
                             ApprovalDefinitionData approvalDefinition = ddsModel.ApprovalDefinitions.SingleOrDefault(x => x.Identification == approvalDefinitionByFolder.ApprovalDefinitionDataId);

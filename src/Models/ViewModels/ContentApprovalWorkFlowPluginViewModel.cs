@@ -100,7 +100,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
 
             // Each folder row is handled on its own. An exception is logged and the remaining rows
             // still run.
-            foreach (var approval in contentApprovalWorkFlowPluginDDS.ApprovalDefinitionsByFolder)
+            foreach (var approval in contentApprovalWorkFlowPluginDDS.ApprovalDefinitionsByFolder ?? new List<ApprovalDefinitionByFolderData>())
             {
                 try
                 {
@@ -118,7 +118,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
                     // Folder Ids and definition Ids are compared ignoring case, and a folder with
                     // no stored row counts as changed. For example, stored "ab" and edited "AB"
                     // counts as unchanged and is skipped.
-                    var currentApproval = currentData.ApprovalDefinitionsByFolder.FirstOrDefault(x => x.FolderId.Equals(approval.FolderId, StringComparison.InvariantCultureIgnoreCase));
+                    var currentApproval = currentData.ApprovalDefinitionsByFolder?.FirstOrDefault(x => x.FolderId.Equals(approval.FolderId, StringComparison.InvariantCultureIgnoreCase));
                     if (currentApproval != null)
                     {
                         isDifferent = !currentApproval.ApprovalDefinitionDataId.Equals(approval.ApprovalDefinitionDataId, StringComparison.InvariantCultureIgnoreCase);
@@ -157,7 +157,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
 
             // Mirrors the folder loop but acts on every page ContentHelper.FindPagesByType returns
             // for the row's content type name.
-            foreach (var approval in contentApprovalWorkFlowPluginDDS.ApprovalDefinitionsByPageType)
+            foreach (var approval in contentApprovalWorkFlowPluginDDS.ApprovalDefinitionsByPageType ?? new List<ApprovalDefinitionByPageTypeData>())
             {
                 Logger.Debug("approval: " + approval?.ContentType);
                 try
@@ -176,7 +176,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
                     }
 
                     var currentApproval = currentData.ApprovalDefinitionsByPageType
-                        .FirstOrDefault(x => x.ContentType.Equals(approval.ContentType, StringComparison.InvariantCultureIgnoreCase));
+                        ?.FirstOrDefault(x => x.ContentType.Equals(approval.ContentType, StringComparison.InvariantCultureIgnoreCase));
                     // Changed means there is no stored row for the type, or its definition Id
                     // differs ignoring case. For example, stored "None" and edited definition D
                     // counts as changed, so D is applied to every page of that type.
