@@ -359,8 +359,9 @@ namespace AspNetCoreGeneratedDocument
 #nullable disable
             WriteLiteral("</p>\r\n                        </div>\r\n                        <div class=\"modal-footer\">\r\n                            <button type=\"button\" class=\"btn btn-default btn-primary\" data-bs-dismiss=\"modal\">Close</button>\r\n                        </div>\r\n                    </div>\r\n                </div>\r\n            </div>\r\n");
             // Opens the success modal once the DOM is ready, so the user sees the message right
-            // after the post-back without clicking anything.
-            WriteLiteral("            <script>\r\n                $(document).ready(function() {\r\n                    $(\'#successUpdateModal\').modal(\'show\');\r\n                });\r\n            </script>\r\n");
+            // after the post-back without clicking anything. It is moved to the body first, as it is
+            // written inside the definitions tab, which is hidden on the other tabs.
+            WriteLiteral("            <script>\r\n                $(document).ready(function() {\r\n                    $(\'#successUpdateModal\').appendTo(\'body\').modal(\'show\');\r\n                });\r\n            </script>\r\n");
 #nullable restore
 #line 279 "D:\RalmevanRepo\Ralmevan.Content.Approval.Plugin\Ralmevan.Content.Approval.Plugin\Ralmevan.Content.Approval.Plugin.Views\Views\ContentApproval\Index.cshtml"
             }
