@@ -433,7 +433,9 @@ namespace AspNetCoreGeneratedDocument
 
     fun");
             // Removes the step's element and its entry in reviewersMap, so its reviewers no longer
-            // count. It then lowers stepsCount by one and pushes the new count onto steps.
+            // count. Each later step, with its reviewers, moves down one number, so the steps stay
+            // numbered 1 to stepsCount, as validation and the server read them. For example,
+            // deleting step 1 of 3 leaves steps 1 and 2, and the next step gets 3.
             // addReviewerToStep gives a step's first reviewer number 1 and each later one the last
             // number plus one. For example, [1, 2] becomes [1, 2, 3], and an emptied array []
             // starts again at 1.
@@ -447,8 +449,22 @@ namespace AspNetCoreGeneratedDocument
         if (reviewersMap.has(stepId)) {
             reviewersMap.delete(stepId);
         }
+        for (var i = stepId + 1; i <= stepsCount; i++) {
+            var number = new RegExp('([A-Za-z(-])' + i + '(?![0-9])', 'g');
+            $('#Step' + i).find('[id], [name], [for], [onclick]').addBack().each(function () {
+                for (var attribute of ['id', 'name', 'for', 'onclick']) {
+                    if (this.hasAttribute(attribute)) {
+                        this.setAttribute(attribute, this.getAttribute(attribute).replace(number, '$1' + (i - 1)));
+                    }
+                }
+            });
+            if (reviewersMap.has(i)) {
+                reviewersMap.set(i - 1, reviewersMap.get(i));
+                reviewersMap.delete(i);
+            }
+        }
         stepsCount -= 1;
-        steps.push(stepsCount);
+        steps = steps.map(function (step) { return step > stepId ? step - 1 : step; });
     }
 
     function addReviewerToStep(stepId) {
@@ -740,8 +756,9 @@ namespace AspNetCoreGeneratedDocument
             }
 
             if ($('#UserComment').val().trim() ");
-            // Step names are checked by number from 1 to stepsCount. The first empty one is marked
-            // red and the loop stops there, so at most one step name is flagged per attempt.
+            // Step names are checked by number from 1 to stepsCount, and each step's reviewers by
+            // the numbers in its reviewersMap array. The first empty one is marked red and the loop
+            // stops there, so at most one step name is flagged per attempt.
             WriteLiteral(@"=== """") {
                 $('#UserComment').css('border-color', 'Red');
                 isValid = false;
@@ -761,7 +778,7 @@ namespace AspNetCoreGeneratedDocument
                 $('#Name' + i).css('border-color', 'lightgrey');
             }
 
-            for (var j = 1; j <= reviewersMap.get(i); j++) {
+            for (var j of reviewersMap.get(i) || []) {
                 if ($('#RolOrUserName' + i + ""_"" + j).val().trim() === """") {
                     $('#RolOrUserName' + i + ""_"" + j).css('border-color', 'Red');
                     isValid = false;
