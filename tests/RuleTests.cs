@@ -61,6 +61,18 @@ public class RuleTests
     }
 
     [Fact]
+    public async Task AFolderAssignedADefinitionThatIsGoneKeepsItsApproval()
+    {
+        var id = await host.AddId("Before A1 went stale");
+        await host.Assign(null, "A1", id);
+
+        // As from a page opened before the chosen definition was deleted elsewhere.
+        await host.Assign(null, "A1", Guid.NewGuid().ToString());
+
+        Assert.Equal("Review", Assert.Single(host.ApprovalOf(9).Steps).Name);
+    }
+
+    [Fact]
     public async Task OnlyTheExactReviewerTypeRoleGivesARoleReviewer()
     {
         var id = (await host.Add("Reviewer types", ("Name1", "Check"),

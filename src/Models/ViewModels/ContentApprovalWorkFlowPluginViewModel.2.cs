@@ -106,7 +106,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
 					// A folder with no stored entry counts as changed.
 					var isDifferent = true;
 					var previousData =
-						dds.ApprovalDefinitionsByFolder.FirstOrDefault(x => x.FolderId.Equals(approval.FolderId, StringComparison.InvariantCultureIgnoreCase));
+						dds.ApprovalDefinitionsByFolder?.FirstOrDefault(x => x.FolderId.Equals(approval.FolderId, StringComparison.InvariantCultureIgnoreCase));
 					if (previousData != null)
 					{
 						isDifferent = !previousData.ApprovalDefinitionDataId.Equals(approval.ApprovalDefinitionDataId,
@@ -125,9 +125,16 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
 							continue;
 						}
 
-						// Definitions are looked up in the stored record, so a definition added in
-						// this same edit is not found.
-						var definition = dds.ApprovalDefinitions.FirstOrDefault(x => x.Identification == approval.ApprovalDefinitionDataId);
+						// Definitions are looked up in the edited list, which is the one saved, so a
+						// definition added in this same edit is found; a row whose definition is
+						// missing leaves the folder as it is.
+						var definition = ApprovalDefinitions.FirstOrDefault(x => x.Identification == approval.ApprovalDefinitionDataId);
+						if (definition == null)
+						{
+							Logger.Debug("definition is NULL");
+							continue;
+						}
+
 						ContentApprovalHelper.DeleteContentApproval(folder.ContentLink);
 						ContentApprovalHelper.CreateContentApproval(folder.ContentLink, definition);
 					}
@@ -165,7 +172,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
 						continue;
 					}
 
-					var previousData = dds.ApprovalDefinitionsByPageType.FirstOrDefault(x => x.ContentType.Equals(approval.ContentType,
+					var previousData = dds.ApprovalDefinitionsByPageType?.FirstOrDefault(x => x.ContentType.Equals(approval.ContentType,
 						StringComparison.InvariantCultureIgnoreCase));
 					var isDifferent = previousData == null || !previousData.ApprovalDefinitionDataId.Equals(approval.ApprovalDefinitionDataId,
 						StringComparison.InvariantCultureIgnoreCase);
@@ -190,7 +197,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
 						continue;
 					}
 
-					var definition = dds.ApprovalDefinitions.FirstOrDefault(x => x.Identification == approval.ApprovalDefinitionDataId);
+					var definition = ApprovalDefinitions.FirstOrDefault(x => x.Identification == approval.ApprovalDefinitionDataId);
 					if (definition == null)
 					{
 						Logger.Debug("definition is NULL");

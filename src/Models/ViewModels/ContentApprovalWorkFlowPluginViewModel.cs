@@ -142,10 +142,17 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
                         continue;
                     }
 
-                    // The definition is found in the stored list, not the edited one, by an exact
-                    // Identification match. The existing approval is deleted before the new one is
-                    // created.
-                    var definition = currentData.ApprovalDefinitions.FirstOrDefault(x => x.Identification == approval.ApprovalDefinitionDataId);
+                    // The definition is found in the edited list, which is the one saved, by an
+                    // exact Identification match. A row whose definition is not there is skipped
+                    // before the folder is touched; otherwise the existing approval is deleted
+                    // before the new one is created.
+                    var definition = ApprovalDefinitions.FirstOrDefault(x => x.Identification == approval.ApprovalDefinitionDataId);
+                    if (definition == null)
+                    {
+                        Logger.Debug("definition is NULL");
+                        continue;
+                    }
+
                     ContentApprovalHelper.DeleteContentApproval(folder.ContentLink);
                     ContentApprovalHelper.CreateContentApproval(folder.ContentLink, definition);
                 }
@@ -204,8 +211,8 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
                         continue;
                     }
 
-                    var definition = currentData.ApprovalDefinitions.FirstOrDefault(x => x.Identification == approval.ApprovalDefinitionDataId);
-                    // Unlike the folder loop, a row whose definition is not in the stored list is
+                    var definition = ApprovalDefinitions.FirstOrDefault(x => x.Identification == approval.ApprovalDefinitionDataId);
+                    // As in the folder loop, a row whose definition is not in the edited list is
                     // skipped before any page is touched.
                     if (definition == null)
                     {
