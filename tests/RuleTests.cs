@@ -7,6 +7,8 @@ using System.Net;
 using Microsoft.AspNetCore.Http;
 using EPiServer.Approvals;
 using EPiServer.Approvals.ContentApprovals;
+using EPiServer.Data.Dynamic;
+using Ralmevan.Content.Approval.Plugin.Models.DDS;
 
 namespace Ralmevan.Content.Approval.Tests;
 
@@ -58,6 +60,23 @@ public class RuleTests
 
         Assert.Null(host.ApprovalOf(3));
         Assert.Null(host.ApprovalOf(9));
+    }
+
+    [Fact]
+    public async Task AssignmentListsStoredAsNullReadAsEmpty()
+    {
+        var id = (await host.Add("Stored lists null", ("Name1", "Null lists"))).GetProperty("Identification").GetString();
+        // The record as a save with no page-type and no folder rows leaves it.
+        var store = typeof(ContentApprovalWorkFlowPluginDDS).GetOrCreateStore();
+        var record = store.LoadAll<ContentApprovalWorkFlowPluginDDS>().First();
+        record.ApprovalDefinitionsByPageType = null;
+        record.ApprovalDefinitionsByFolder = null;
+        store.Save(record, record.Id);
+
+        await host.Create("ArticlePage", 3, "No rows stored");
+        await host.Assign(null, "B", id);
+
+        Assert.Equal("Null lists", Assert.Single(host.ApprovalOf(10).Steps).Name);
     }
 
     [Fact]

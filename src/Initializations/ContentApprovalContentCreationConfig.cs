@@ -91,7 +91,7 @@ namespace Ralmevan.Content.Approval.Plugin.Initializations
             // A rule pointing at the empty Guid is treated as "no definition selected".
             if (approvalDefinitionByPage != null && approvalDefinitionByPage.ApprovalDefinitionDataId != Guid.Empty.ToString())
             {
-                var approvalDefinition = ddsModel.ApprovalDefinitions.SingleOrDefault(x => x.Identification == approvalDefinitionByPage.ApprovalDefinitionDataId);
+                var approvalDefinition = ddsModel.ApprovalDefinitions?.SingleOrDefault(x => x.Identification == approvalDefinitionByPage.ApprovalDefinitionDataId);
                 if (approvalDefinition != null)
                 {
                     ContentApprovalHelper.CreateContentApproval(e.ContentLink, approvalDefinition);
@@ -111,7 +111,7 @@ namespace Ralmevan.Content.Approval.Plugin.Initializations
                         var approvalDefinitionByFolder = ddsModel.ApprovalDefinitionsByFolder?.SingleOrDefault(x => x.FolderId == contentFolder.ContentGuid.ToString());
                         if (approvalDefinitionByFolder != null && approvalDefinitionByFolder.ApprovalDefinitionDataId != Guid.Empty.ToString())
                         {
-                            ApprovalDefinitionData approvalDefinition = ddsModel.ApprovalDefinitions.SingleOrDefault(x => x.Identification == approvalDefinitionByFolder.ApprovalDefinitionDataId);
+                            ApprovalDefinitionData approvalDefinition = ddsModel.ApprovalDefinitions?.SingleOrDefault(x => x.Identification == approvalDefinitionByFolder.ApprovalDefinitionDataId);
                             if (approvalDefinition != null)
                             {
                                 // The definition is attached to the folder, not the block, and is
