@@ -8,6 +8,9 @@ namespace Ralmevan.Content.Approval.Plugin.Data
 {
     public class ContentApprovalConstants
     {
+        /// <summary>
+        /// Possible value for ApprovalDefinitionReviewerData.ReviewerType.
+        /// </summary>
         public const string Role = "ROLE";
         public static string BaseFolderPath = $"{Paths.ProtectedRootPath}Ralmevan.Content.Approval.Plugin/";
 

@@ -15,6 +15,9 @@ namespace Ralmevan.Content.Approval.Plugin.Models.Entities
 
         public string FolderName { get; set; }
 
+        /// <summary>
+        /// Numeric ID of the parent's content link.
+        /// </summary>
         public int ParentFolderId { get; set; }
 
         public int FolderLevel { get; set; }
