@@ -55,6 +55,10 @@ public class ContentApprovalController : Controller
         var content = new ContentApprovalWorkFlowPluginViewModel();
         var approvalDefinitionData =
             content.ApprovalDefinitions.Find(x => x.Identification.Equals(id));
+        if (approvalDefinitionData == null)
+        {
+            return Json("Failed, Content Approval not found", new JsonSerializerOptions { PropertyNamingPolicy = null });
+        }
 
         // A definition referenced by any folder or page-type assignment is kept, so both
         // assignment lists are scanned for its Identification before removal.
@@ -128,6 +132,10 @@ public class ContentApprovalController : Controller
         var content = new ContentApprovalWorkFlowPluginViewModel();
         var approvalDefinitionDataIndex =
             content.ApprovalDefinitions.FindIndex(x => x.Identification.Equals((string)idValue));
+        if (approvalDefinitionDataIndex < 0)
+        {
+            return Json("Failed, Content Approval not found", new JsonSerializerOptions { PropertyNamingPolicy = null });
+        }
 
         ParseData(content.ApprovalDefinitions[approvalDefinitionDataIndex], frm, false);
         content.SaveData();

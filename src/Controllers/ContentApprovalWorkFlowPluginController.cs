@@ -43,8 +43,12 @@ namespace Ralmevan.Content.Approval.Plugin.Controllers
         {
             var model = new ContentApprovalWorkFlowPluginViewModel();
 
-            // Find returns null for an unknown id, and the loops below then dereference it.
+            // Find returns null for an unknown id, which is answered before the loops below.
             var toBeRemoved = model.ApprovalDefinitions.Find(x => x.Identification.Equals(id));
+            if (toBeRemoved == null)
+            {
+                return Json("Failed, Content Approval not found", JsonRequestBehavior.AllowGet);
+            }
             bool parsed = false;
 
             // A definition is only removed when no folder or page-type assignment points at its
@@ -103,9 +107,13 @@ namespace Ralmevan.Content.Approval.Plugin.Controllers
             Logger.Debug($"Start UpdateApprovalDefinition");
             var model = new ContentApprovalWorkFlowPluginViewModel();
 
-            // FindIndex gives -1 when no definition matches the posted "Id", so the indexer below
-            // throws.
+            // FindIndex gives -1 when no definition matches the posted "Id", which is answered
+            // before the indexer below.
             var approvalDefinitionDataIndex = model.ApprovalDefinitions.FindIndex(x => x.Identification.Equals(frm.Get("Id")));
+            if (approvalDefinitionDataIndex < 0)
+            {
+                return Json("Failed, Content Approval not found", JsonRequestBehavior.AllowGet);
+            }
             // Updating keeps the existing Identification and replaces the whole step list with
             // what the form posts.
             ParseData(model.ApprovalDefinitions[approvalDefinitionDataIndex], frm, false);

@@ -38,13 +38,13 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
         {
             // Unlike the other methods, this uses GetStore, which does not create a store, so a
             // missing store returns default.
-            var store = DynamicDataStoreFactory.Instance.GetStore(typeof(T));
+            using var store = DynamicDataStoreFactory.Instance.GetStore(typeof(T));
             if (store == null)
             {
                 return default;
             }
 
-            //disposing it will prohibit returning result out of instance
+            // FirstOrDefault reads the item before the store is disposed.
             var result = store.Items<T>().Where(x => x.Id.ExternalId == id).FirstOrDefault();
             if (result == null)
             {

@@ -26,7 +26,7 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
         /// </summary>
         public static T GetDataByGuid<T>(System.Guid id) where T : IDynamicData
         {
-            var dataStore = DynamicDataStoreFactory.Instance.GetStore(typeof(T));
+            using var dataStore = DynamicDataStoreFactory.Instance.GetStore(typeof(T));
             if (dataStore == null)
             {
                 return default(T);
