@@ -9,6 +9,7 @@ using EPiServer.Approvals.ContentApprovals;
 using EPiServer.Core;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Playwright;
 using Ralmevan.Content.Approval.Plugin.Models.ViewModels;
 
 namespace Ralmevan.Content.Approval.Tests;
@@ -82,6 +83,45 @@ public class HostFixture : WebApplicationFactory<Program>
         }
 
         return await Post("UpdateApprovalDefinitionsByPageAndFolders", fields.ToArray());
+    }
+
+    private IPlaywright playwright;
+    private IBrowser browser;
+
+    /// <summary>
+    /// Opens a path in headless Chromium (Debian's chromium package) as the admin, every request
+    /// answered by this host in process.
+    /// </summary>
+    public async Task<IPage> Open(string path)
+    {
+        playwright ??= await Playwright.CreateAsync();
+        browser ??= await playwright.Chromium.LaunchAsync(new() { ExecutablePath = "/usr/bin/chromium", Args = ["--no-sandbox", "--disable-gpu", "--disable-background-networking"] });
+        var page = await browser.NewPageAsync();
+        await page.RouteAsync("http://host.test/**", async route =>
+        {
+            var request = new HttpRequestMessage(new HttpMethod(route.Request.Method), route.Request.Url.Replace("http://host.test", ""));
+            if (route.Request.PostDataBuffer is { } body)
+            {
+                request.Content = new ByteArrayContent(body);
+                request.Content.Headers.TryAddWithoutValidation("Content-Type", route.Request.Headers["content-type"]);
+            }
+
+            var response = await Admin.SendAsync(request);
+            await route.FulfillAsync(new() { Status = (int)response.StatusCode, ContentType = response.Content.Headers.ContentType?.ToString(), BodyBytes = await response.Content.ReadAsByteArrayAsync() });
+        });
+        await page.GotoAsync("http://host.test" + path);
+        return page;
+    }
+
+    public override async ValueTask DisposeAsync()
+    {
+        if (browser != null)
+        {
+            await browser.CloseAsync();
+        }
+
+        playwright?.Dispose();
+        await base.DisposeAsync();
     }
 
     /// <summary>The approval definition the host stores for a content item, or null.</summary>

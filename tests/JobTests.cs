@@ -72,6 +72,39 @@ public class JobTests
     }
 
     [Fact]
+    public async Task TheModalAddsTheStepsAndReviewersLeftAfterDeletions()
+    {
+        var page = await host.Open("/ContentApproval/Index");
+        await page.ClickAsync("#definition-tab");
+        await page.ClickAsync("text=Add new content approval definition");
+        await page.FillAsync("#Name", "From the modal");
+        for (var i = 1; i <= 3; i++)
+        {
+            await page.ClickAsync("#btnAddStep");
+            await page.FillAsync("#Name" + i, "Step " + i);
+        }
+
+        await page.ClickAsync("#Step1 > a");
+        await page.ClickAsync("#btnAddStep");
+        await page.FillAsync("#Name3", "Step 4");
+        await page.ClickAsync("#btnAddReviewer1");
+        await page.ClickAsync("#btnAddReviewer1");
+        await page.ClickAsync("#btnAddReviewer1");
+        await page.ClickAsync("#Reviewer1_1 a");
+        await page.FillAsync("#RolOrUserName1_2", "anna");
+        await page.ClickAsync("#btnAdd");
+
+        // The empty third reviewer is flagged, and nothing is sent until it is named.
+        Assert.Equal("red", await page.EvalOnSelectorAsync<string>("#RolOrUserName1_3", "e => e.style.borderColor"));
+        await page.FillAsync("#RolOrUserName1_3", "bert");
+        await page.RunAndWaitForNavigationAsync(() => page.ClickAsync("#btnAdd"));
+
+        var steps = (await host.List()).Single(d => d.GetProperty("Name").GetString() == "From the modal").GetProperty("ApprovalDefinitionStepsData");
+        Assert.Equal(new[] { "Step 2", "Step 3", "Step 4" }, steps.EnumerateArray().Select(s => s.GetProperty("Name").GetString()));
+        Assert.Equal(new[] { "anna", "bert" }, steps[0].GetProperty("ApprovalDefinitionReviewersData").EnumerateArray().Select(r => r.GetProperty("UserOrRolName").GetString()));
+    }
+
+    [Fact]
     public async Task GetByIdReturnsTheDefinition()
     {
         var id = await host.AddId("Fetched");
