@@ -97,7 +97,7 @@ public class JobTests
         // The empty third reviewer is flagged, and nothing is sent until it is named.
         Assert.Equal("red", await page.EvalOnSelectorAsync<string>("#RolOrUserName1_3", "e => e.style.borderColor"));
         await page.FillAsync("#RolOrUserName1_3", "bert");
-        await page.RunAndWaitForNavigationAsync(() => page.ClickAsync("#btnAdd"));
+        await page.RunAndWaitForResponseAsync(() => page.ClickAsync("#btnAdd"), "**/AddApprovalDefinition");
 
         var steps = (await host.List()).Single(d => d.GetProperty("Name").GetString() == "From the modal").GetProperty("ApprovalDefinitionStepsData");
         Assert.Equal(new[] { "Step 2", "Step 3", "Step 4" }, steps.EnumerateArray().Select(s => s.GetProperty("Name").GetString()));
