@@ -105,7 +105,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
                 try
                 {
                     // Rows whose definition Id does not parse as a Guid are skipped.
-                    var validId = System.Guid.TryParse(approval.ApprovalDefinitionDataId, out var dataId);
+                    var validId = Guid.TryParse(approval.ApprovalDefinitionDataId, out _);
                     Logger.Debug($"Folder: {approval.FolderName}. DataId: {approval?.ApprovalDefinitionDataId ?? "NULL"}. Is Valid: {validId}");
 
                     if (!validId)
@@ -132,7 +132,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
 
                     // FolderId holds the folder's content Guid as text, as written by
                     // LoadCurrentApprovalDefinitionsByFolders.
-                    var folder = repo.Get<ContentFolder>(new System.Guid(approval.FolderId));
+                    var folder = repo.Get<ContentFolder>(new Guid(approval.FolderId));
                     // Choosing "None" only calls DeleteContentApproval for the folder and creates
                     // nothing.
                     if (approval.ApprovalDefinitionDataId == Guid.Empty.ToString())
@@ -175,7 +175,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
                         continue;
                     }
 
-                    var validId = System.Guid.TryParse(approval.ApprovalDefinitionDataId, out var dataId);
+                    var validId = Guid.TryParse(approval.ApprovalDefinitionDataId, out _);
                     if (!validId)
                     {
                         Logger.Debug("validId is false");
@@ -263,7 +263,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
         private List<ApprovalDefinitionByFolderData> LoadCurrentApprovalDefinitionsByFolders()
         {
             var returnList = new List<ApprovalDefinitionByFolderData>();
-            var currentAppovalDefinitionsByFolder = this.contentApprovalWorkFlowPluginDDS.ApprovalDefinitionsByFolder;
+            var currentApprovalDefinitionsByFolder = this.contentApprovalWorkFlowPluginDDS.ApprovalDefinitionsByFolder;
 
             var repo = ServiceLocator.Current.GetInstance<IContentRepository>();
             var folders = new List<ContentFolder>();
@@ -275,15 +275,15 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
                 {
                     FolderId = folder.ContentGuid.ToString(),
                     FolderName = folder.Name,
-                    ApprovalDefinitionDataId = Guid.Empty.ToString(),//default,
+                    ApprovalDefinitionDataId = Guid.Empty.ToString(),
                     ParentFolderId = folder.ParentLink.ID,
                     FolderLevel = repo.GetAncestors(folder.ContentLink).Count()
                 };
 
                 // The stored list can be null because empty lists are saved as null.
-                if (currentAppovalDefinitionsByFolder is not null)
+                if (currentApprovalDefinitionsByFolder is not null)
                 {
-                    foreach (var currentApprovalDefinitionByFolder in currentAppovalDefinitionsByFolder)
+                    foreach (var currentApprovalDefinitionByFolder in currentApprovalDefinitionsByFolder)
                     {
                         // Uses an exact string match, whereas SaveData compares folder Ids
                         // ignoring case.
@@ -307,7 +307,7 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
         {
             var returnList = new List<ApprovalDefinitionByPageTypeData>();
 
-            var currentAppovalDefinitionsByPageType = this.contentApprovalWorkFlowPluginDDS.ApprovalDefinitionsByPageType;
+            var currentApprovalDefinitionsByPageType = this.contentApprovalWorkFlowPluginDDS.ApprovalDefinitionsByPageType;
 
             var repo = ServiceLocator.Current.GetInstance<IContentTypeRepository>();
 
@@ -328,13 +328,13 @@ namespace Ralmevan.Content.Approval.Plugin.Models.ViewModels
                 {
                     ContentType = contentType.Name,
                     ContentTypeName = contentType.DisplayName,
-                    ApprovalDefinitionDataId = Guid.Empty.ToString()//default
+                    ApprovalDefinitionDataId = Guid.Empty.ToString()
                 };
 
                 // The stored list can be null because empty lists are saved as null.
-                if (currentAppovalDefinitionsByPageType is not null)
+                if (currentApprovalDefinitionsByPageType is not null)
                 {
-                    foreach (var currentApprovalDefinitionByPageType in currentAppovalDefinitionsByPageType)
+                    foreach (var currentApprovalDefinitionByPageType in currentApprovalDefinitionsByPageType)
                     {
                         if (currentApprovalDefinitionByPageType.ContentType != contentType.Name) continue;
                         foundApprovalDefinitionByPageTypeData.ApprovalDefinitionDataId = currentApprovalDefinitionByPageType.ApprovalDefinitionDataId;
