@@ -5,6 +5,7 @@ using EPiServer.Logging;
 using EPiServer.ServiceLocation;
 using System.Collections.Generic;
 using System.Globalization;
+using Ralmevan.Content.Approval.Plugin.Data;
 using Ralmevan.Content.Approval.Plugin.Models.DDS;
 using Ralmevan.Content.Approval.Plugin.Models.Entities;
 
@@ -27,11 +28,11 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
 
             var approvalDefinitionRepository = ServiceLocator.Current.GetInstance<IApprovalDefinitionRepository>();
             // Blocks on the async call with Result; the caller is a synchronous event handler.
-            var approvalDefinitions = approvalDefinitionRepository.GetAsync(contentLink).Result;
+            var existingApprovalDefinition = approvalDefinitionRepository.GetAsync(contentLink).Result;
 
-            if (approvalDefinitions != null)
+            if (existingApprovalDefinition != null)
             {
-                Logger.Debug($"ContentApprovalDefinition is not null for {contentLink}. Definition value: {approvalDefinitions.ContentLink}");
+                Logger.Debug($"ContentApprovalDefinition is not null for {contentLink}. Definition value: {existingApprovalDefinition.ContentLink}");
                 return;
             }
 
@@ -59,11 +60,11 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
         {
             Logger.Debug($"Begin DeleteContentApproval({contentLink})");
             var approvalDefinitionRepository = ServiceLocator.Current.GetInstance<IApprovalDefinitionRepository>();
-            var approvalDefinitions = approvalDefinitionRepository.GetAsync(contentLink).Result;
+            var existingApprovalDefinition = approvalDefinitionRepository.GetAsync(contentLink).Result;
 
-            if (approvalDefinitions != null)
+            if (existingApprovalDefinition != null)
             {
-                approvalDefinitionRepository.DeleteAsync(approvalDefinitions.ID).Wait();
+                approvalDefinitionRepository.DeleteAsync(existingApprovalDefinition.ID).Wait();
             }
             Logger.Debug($"End DeleteContentApproval({contentLink})");
         }
@@ -97,7 +98,7 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
                     var approvalDefinitionReviewer = new ApprovalDefinitionReviewer(
                         reviewer.UserOrRolName,
                         languages,
-                        reviewer.ReviewerType == "ROLE" ? ApprovalDefinitionReviewerType.Role : ApprovalDefinitionReviewerType.User);
+                        reviewer.ReviewerType == ContentApprovalConstants.Role ? ApprovalDefinitionReviewerType.Role : ApprovalDefinitionReviewerType.User);
 
                     approvalDefinitionStep.Reviewers.Add(approvalDefinitionReviewer);
                 }
