@@ -12,7 +12,7 @@ namespace Ralmevan.Content.Approval.Plugin.Data
         /// Possible value for ApprovalDefinitionReviewerData.ReviewerType.
         /// </summary>
         public const string Role = "ROLE";
-        public static string BaseFolderPath = $"{Paths.ProtectedRootPath}Ralmevan.Content.Approval.Plugin/";
+        public static string BaseFolderPath = $"{Paths.ProtectedRootPath}{Constants.ModuleName}/";
 
         public static string ViewsPath = "Ralmevan.Content.Approval.Plugin.Views/Views/ContentApproval/";
         public static string StylesPath = $"{BaseFolderPath}Styles/";
