@@ -36,14 +36,14 @@ public class ContentApprovalController : Controller
     [Route("[action]")]
     public JsonResult AddApprovalDefinition(IFormCollection frm)
     {
-        var content = new ContentApprovalWorkFlowPluginViewModel();
+        var model = new ContentApprovalWorkFlowPluginViewModel();
         var approvalDefinitionData = new ApprovalDefinitionData();
         // Passing true gives the new definition a fresh GUID Identification before it is appended
         // and stored.
         ParseData(approvalDefinitionData, frm, true);
 
-        content.ApprovalDefinitions.Add(approvalDefinitionData);
-        content.CreateData();
+        model.ApprovalDefinitions.Add(approvalDefinitionData);
+        model.CreateData();
         
         return Json("OK", new JsonSerializerOptions { PropertyNamingPolicy = null });
     }
@@ -52,9 +52,9 @@ public class ContentApprovalController : Controller
     [Route("[action]")]
     public JsonResult DeleteApprovalDefinition(string id)
     {
-        var content = new ContentApprovalWorkFlowPluginViewModel();
+        var model = new ContentApprovalWorkFlowPluginViewModel();
         var approvalDefinitionData =
-            content.ApprovalDefinitions.Find(x => x.Identification.Equals(id));
+            model.ApprovalDefinitions.Find(x => x.Identification.Equals(id));
         if (approvalDefinitionData == null)
         {
             return Json("Failed, Content Approval not found", new JsonSerializerOptions { PropertyNamingPolicy = null });
@@ -63,18 +63,18 @@ public class ContentApprovalController : Controller
         // A definition referenced by any folder or page-type assignment is kept, so both
         // assignment lists are scanned for its Identification before removal.
         var existsUsage = false;
-        foreach (var add in content.ApprovalDefinitionsByFolder)
+        foreach (var approvalDefinitionByFolder in model.ApprovalDefinitionsByFolder)
         {
-            if (add.ApprovalDefinitionDataId == approvalDefinitionData.Identification)
+            if (approvalDefinitionByFolder.ApprovalDefinitionDataId == approvalDefinitionData.Identification)
             {
                 existsUsage = true;
                 break;
             }
         }
 
-        foreach (var add in content.ApprovalDefinitionsByPageType)
+        foreach (var approvalDefinitionByPageType in model.ApprovalDefinitionsByPageType)
         {
-            if (add.ApprovalDefinitionDataId == approvalDefinitionData.Identification)
+            if (approvalDefinitionByPageType.ApprovalDefinitionDataId == approvalDefinitionData.Identification)
             {
                 existsUsage = true;
                 break;
@@ -83,8 +83,8 @@ public class ContentApprovalController : Controller
 
         if (!existsUsage)
         {
-            content.ApprovalDefinitions.Remove(approvalDefinitionData);
-            content.SaveData();
+            model.ApprovalDefinitions.Remove(approvalDefinitionData);
+            model.SaveData();
             return Json("OK", new JsonSerializerOptions { PropertyNamingPolicy = null });
         }
         else
@@ -97,8 +97,8 @@ public class ContentApprovalController : Controller
     [Route("[action]")]
     public JsonResult GetApprovalDefinitionById(string id)
     {
-        var content = new ContentApprovalWorkFlowPluginViewModel();
-        var approvalDefinition = content.ApprovalDefinitions.Find(x => x.Identification.Equals(id));
+        var model = new ContentApprovalWorkFlowPluginViewModel();
+        var approvalDefinition = model.ApprovalDefinitions.Find(x => x.Identification.Equals(id));
         // Find yields null when no definition has the given id, which is then serialized as JSON
         // null.
         return Json(approvalDefinition, new JsonSerializerOptions { PropertyNamingPolicy = null });
@@ -115,9 +115,9 @@ public class ContentApprovalController : Controller
     [Route("[action]")]
     public JsonResult ListContentApprovalDefinitions()
     {
-        var content = new ContentApprovalWorkFlowPluginViewModel();
+        var model = new ContentApprovalWorkFlowPluginViewModel();
 
-        return Json(content.ApprovalDefinitions, new JsonSerializerOptions { PropertyNamingPolicy = null });
+        return Json(model.ApprovalDefinitions, new JsonSerializerOptions { PropertyNamingPolicy = null });
     }
 
     [HttpPost]
@@ -129,16 +129,16 @@ public class ContentApprovalController : Controller
         // The posted Id picks which stored definition ParseData overwrites in place, and passing
         // false keeps its existing Identification.
         frm.TryGetValue("Id", out var idValue);
-        var content = new ContentApprovalWorkFlowPluginViewModel();
+        var model = new ContentApprovalWorkFlowPluginViewModel();
         var approvalDefinitionDataIndex =
-            content.ApprovalDefinitions.FindIndex(x => x.Identification.Equals((string)idValue));
+            model.ApprovalDefinitions.FindIndex(x => x.Identification.Equals((string)idValue));
         if (approvalDefinitionDataIndex < 0)
         {
             return Json("Failed, Content Approval not found", new JsonSerializerOptions { PropertyNamingPolicy = null });
         }
 
-        ParseData(content.ApprovalDefinitions[approvalDefinitionDataIndex], frm, false);
-        content.SaveData();
+        ParseData(model.ApprovalDefinitions[approvalDefinitionDataIndex], frm, false);
+        model.SaveData();
         
         Logger.Debug("End UpdateApprovalDefinition");
         return Json("OK", new JsonSerializerOptions { PropertyNamingPolicy = null });
