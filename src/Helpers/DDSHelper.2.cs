@@ -23,8 +23,7 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
             // yields an empty store rather than an error.
             using (var store = typeof(T).GetOrCreateStore())
             {
-                var result = store.Load<T>(id);
-                return result;
+                return store.Load<T>(id);
             }
         }
 
@@ -57,7 +56,7 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
         /// Gets all Data by DDS class type
         /// </summary>
         /// <typeparam name="T">Generic type of DDS class</typeparam>
-        /// <returns>IENumerator of DDS class</returns>
+        /// <returns>IEnumerable of DDS class</returns>
         public static IEnumerable<T> GetAllData<T>()
         {
             // LoadAll is returned after the store is disposed, so callers should not rely on
@@ -72,7 +71,7 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
         /// Get First Data by DDS class type
         /// </summary>
         /// <typeparam name="T">Generic type of DDS class</typeparam>
-        /// <returns>IOrderedEnumerable by class</returns>
+        /// <returns>First record of DDS class, or default</returns>
         public static T GetFirstData<T>()
         {
             // Returns default when the store holds no records; callers must handle null for
@@ -111,7 +110,7 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
         }
 
         /// <summary>
-        /// Delete data by Identify of DDS
+        /// Delete data by Identity of DDS
         /// </summary>
         /// <typeparam name="T">Generic type of DDS class</typeparam>
         /// <param name="id">Identity of DDS record</param>

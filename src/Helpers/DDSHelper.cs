@@ -24,7 +24,7 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
         /// Looks the store up without creating it, so a type never stored yields default. Otherwise
         /// it returns the item whose Identity carries the given Guid as ExternalId.
         /// </summary>
-        public static T GetDataByGuid<T>(System.Guid id) where T : IDynamicData
+        public static T GetDataByGuid<T>(Guid id) where T : IDynamicData
         {
             using var dataStore = DynamicDataStoreFactory.Instance.GetStore(typeof(T));
             if (dataStore == null)
@@ -51,8 +51,7 @@ namespace Ralmevan.Content.Approval.Plugin.Helpers
 
         public static T GetFirstData<T>()
         {
-            var items = GetAllData<T>();
-            return items.FirstOrDefault();
+            return GetAllData<T>().FirstOrDefault();
         }
 
         /// <summary>
