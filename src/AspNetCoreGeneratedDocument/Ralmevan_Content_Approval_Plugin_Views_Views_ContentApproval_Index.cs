@@ -156,7 +156,7 @@ namespace AspNetCoreGeneratedDocument
                                 // missing. For example, ContentTypeName "" with ContentType
                                 // "ArticlePage" shows "ArticlePage", while ContentTypeName
                                 // "Article" shows "Article".
-                                var pluginId = string.IsNullOrEmpty(Model.ApprovalDefinitionsByPageType[i].ContentTypeName) ? Model.ApprovalDefinitionsByPageType[i].ContentType : Model.ApprovalDefinitionsByPageType[i].ContentTypeName;
+                                var contentTypeLabel = string.IsNullOrEmpty(Model.ApprovalDefinitionsByPageType[i].ContentTypeName) ? Model.ApprovalDefinitionsByPageType[i].ContentType : Model.ApprovalDefinitionsByPageType[i].ContentTypeName;
 
 #line default
 #line hidden
@@ -166,7 +166,7 @@ namespace AspNetCoreGeneratedDocument
 #line 139 "D:\RalmevanRepo\Ralmevan.Content.Approval.Plugin\Ralmevan.Content.Approval.Plugin\Ralmevan.Content.Approval.Plugin.Views\Views\ContentApproval\Index.cshtml"
                            // Write HTML-encodes the label, so characters such as < in a type name
                            // appear as text rather than markup.
-                           Write(pluginId);
+                           Write(contentTypeLabel);
 
 #line default
 #line hidden
