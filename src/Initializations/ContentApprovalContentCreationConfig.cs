@@ -74,24 +74,24 @@ namespace Ralmevan.Content.Approval.Plugin.Initializations
             // All rules live in the first stored plugin record; with no record, an empty model is
             // used and nothing matches.
             var ddsModel = DDSHelper.GetFirstData<ContentApprovalWorkFlowPluginDDS>() ?? new ContentApprovalWorkFlowPluginDDS();
-            ApprovalDefinitionByPageTypeData approvalDefinitionByPage;
+            ApprovalDefinitionByPageTypeData approvalDefinitionByPageType;
             if (e.Content is PageData)
             {
                 // SingleOrDefault throws if two rules share a content type name, so each type name
                 // must be stored once.
-                approvalDefinitionByPage = ddsModel.ApprovalDefinitionsByPageType?.SingleOrDefault(x => x.ContentType == (e.Content as PageData).PageTypeName);
+                approvalDefinitionByPageType = ddsModel.ApprovalDefinitionsByPageType?.SingleOrDefault(x => x.ContentType == (e.Content as PageData).PageTypeName);
             }
             else
             {
                 // GetOriginalType is used for non-page content so the match is on the declared
                 // type name rather than a runtime proxy type.
-                approvalDefinitionByPage = ddsModel.ApprovalDefinitionsByPageType?.SingleOrDefault(x => x.ContentType == e.Content.GetOriginalType().Name);
+                approvalDefinitionByPageType = ddsModel.ApprovalDefinitionsByPageType?.SingleOrDefault(x => x.ContentType == e.Content.GetOriginalType().Name);
             }
 
             // A rule pointing at the empty Guid is treated as "no definition selected".
-            if (approvalDefinitionByPage != null && approvalDefinitionByPage.ApprovalDefinitionDataId != Guid.Empty.ToString())
+            if (approvalDefinitionByPageType != null && approvalDefinitionByPageType.ApprovalDefinitionDataId != Guid.Empty.ToString())
             {
-                var approvalDefinition = ddsModel.ApprovalDefinitions?.SingleOrDefault(x => x.Identification == approvalDefinitionByPage.ApprovalDefinitionDataId);
+                var approvalDefinition = ddsModel.ApprovalDefinitions?.SingleOrDefault(x => x.Identification == approvalDefinitionByPageType.ApprovalDefinitionDataId);
                 if (approvalDefinition != null)
                 {
                     ContentApprovalHelper.CreateContentApproval(e.ContentLink, approvalDefinition);
