@@ -49,7 +49,7 @@ namespace Ralmevan.Content.Approval.Plugin.Controllers
             {
                 return Json("Failed, Content Approval not found", JsonRequestBehavior.AllowGet);
             }
-            bool parsed = false;
+            bool existsUsage = false;
 
             // A definition is only removed when no folder or page-type assignment points at its
             // Identification; otherwise the failure message is returned and nothing is saved.
@@ -57,7 +57,7 @@ namespace Ralmevan.Content.Approval.Plugin.Controllers
             {
                 if (folder.ApprovalDefinitionDataId == toBeRemoved.Identification)
                 {
-                    parsed = true;
+                    existsUsage = true;
                     break;
                 }
             }
@@ -65,11 +65,11 @@ namespace Ralmevan.Content.Approval.Plugin.Controllers
             {
                 if (page.ApprovalDefinitionDataId == toBeRemoved.Identification)
                 {
-                    parsed = true;
+                    existsUsage = true;
                     break;
                 }
             }
-            if (!parsed)
+            if (!existsUsage)
             {
                 model.ApprovalDefinitions.Remove(toBeRemoved);
                 model.SaveData();
